@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 
 interface ILib
     {
+        SqlConnection con { get; }
         Boolean Connect();
         Boolean ExecuteQuery(String sql);
         Boolean ExecuteQuery(String lstr, ref SqlTransaction lTrn, long lRecordsAffected = 0);
