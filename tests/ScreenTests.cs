@@ -137,6 +137,7 @@ public class ScreenTests : IDisposable
         WaitFor(() => mForm.IsDisposed);
         Assert.Equal(new[] { "Database Connection not found !" }, mMessages);
         Assert.Contains("Database Connection not found !", File.ReadAllText(lLog));
+        Assert.False(mMain.IsDisposed);
     }
 
     [Fact]

@@ -23,6 +23,8 @@ namespace MideRa
             lfrmMain.WindowState = FormWindowState.Maximized;
             frmDataAnalysis lfrmDataAnalysis = new frmDataAnalysis();
             lfrmDataAnalysis.MdiParent = lfrmMain;
+            // Mono's MDI code fails on a screen that closed itself while it loaded (no database connection):
+            // the screen is gone and the main window stays
             lfrmMain.Shown += (sender, e) =>
             {
                 try
@@ -31,8 +33,12 @@ namespace MideRa
                 }
                 catch (Exception) when (lfrmDataAnalysis.IsDisposed)
                 {
-                    // the screen closed itself while it loaded (no database connection); Mono then fails to finish showing it
                 }
+            };
+            Application.ThreadException += (sender, e) =>
+            {
+                if (!lfrmDataAnalysis.IsDisposed)
+                    Application.Exit();
             };
             return lfrmMain;
         }

@@ -5,23 +5,23 @@ using System.Collections.Generic;
 using System.Linq;
 
 // One statement to run: Kind 0 runs it and sends its row count, 1 sends its rows, 2 runs it
-// and sends nothing (SELECT @v = ...), 3 is IF: Sql is the condition, Then or Else runs.
+// and sends nothing (SELECT @v = ...), 3 is IF: Sql is the condition, Then runs when it holds.
 class Stmt
 {
     public string Sql;
     public int Kind;
-    public List<Stmt> Then, Else;
+    public List<Stmt> Then;
 }
 
 class Translator
 {
     static readonly HashSet<string> Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {
-        "FROM", "INTO", "WHERE", "GROUP", "ORDER", "HAVING", "UNION", "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "ELSE",
-        "BEGIN", "END", "DECLARE", "WITH", "SET", "ALTER", "CREATE", "USE", "ON", "JOIN", "INNER", "LEFT", "RIGHT", "OUTER",
-        "CROSS", "AND", "OR", "NOT", "AS", "THEN", "WHEN", "BY", "ASC", "DESC", "LIKE", "IN", "IS", "BETWEEN", "COLLATE", "VALUES"
+        "FROM", "INTO", "WHERE", "GROUP", "ORDER", "SELECT", "INSERT", "UPDATE", "DELETE", "IF", "BEGIN", "END", "DECLARE",
+        "WITH", "ALTER", "CREATE", "USE", "ON", "JOIN", "INNER", "AND", "OR", "NOT", "AS", "THEN", "WHEN", "BY", "DESC", "LIKE",
+        "COLLATE", "VALUES"
     };
-    static readonly HashSet<string> TextFunctions = new HashSet<string> { "LEFT", "RIGHT", "REPLACE", "UPPER", "LOWER", "LTRIM", "RTRIM", "SUBSTRING", "CONCAT" };
+    static readonly HashSet<string> TextFunctions = new HashSet<string> { "LEFT", "RIGHT", "REPLACE", "UPPER", "LOWER" };
 
     // declared variables: true where the type is text, so that + joins it
     readonly Dictionary<string, bool> mVariables = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
@@ -58,28 +58,21 @@ class Translator
                 while (i < s.Length && s[i] != '\n') i++;
                 continue;
             }
-            if (c == '/' && n == '*')
-            {
-                int lEnd = s.IndexOf("*/", i + 2);
-                i = lEnd < 0 ? s.Length : lEnd + 2;
-                continue;
-            }
             if (c == '[')
             {
                 while (j < s.Length && (s[j] != ']' || (j + 1 < s.Length && s[j + 1] == ']' && j++ >= 0))) j++;
                 j++;
             }
-            else if (c == '\'' || ((c == 'N' || c == 'n') && n == '\''))
+            else if (c == '\'')
             {
-                j = s.IndexOf('\'', i) + 1;
                 while (j < s.Length && (s[j] != '\'' || (j + 1 < s.Length && s[j + 1] == '\'' && j++ >= 0))) j++;
                 j++;
             }
-            else if (char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#')
+            else if (char.IsLetterOrDigit(c) || c == '_' || c == '@')
             {
-                while (j < s.Length && (char.IsLetterOrDigit(s[j]) || "_@#$".IndexOf(s[j]) >= 0 || (char.IsDigit(c) && s[j] == '.'))) j++;
+                while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] == '_' || (char.IsDigit(c) && s[j] == '.'))) j++;
             }
-            else if ("<>!".IndexOf(c) >= 0 && "=>".IndexOf(n) >= 0)
+            else if (c == '<' && n == '>')
                 j++;
             j = Math.Min(j, s.Length);
             lTokens.Add(s.Substring(i, j - i));
@@ -121,8 +114,8 @@ class Translator
 
     static string Quote(string lToken)
     {
-        if (lToken.StartsWith("[") || lToken.StartsWith("'"))
-            lToken = lToken.Substring(1, lToken.Length - 2).Replace(lToken.StartsWith("[") ? "]]" : "''", lToken.StartsWith("[") ? "]" : "'");
+        if (lToken.StartsWith("["))
+            lToken = lToken.Substring(1, lToken.Length - 2).Replace("]]", "]");
         return "`" + lToken.Replace("`", "``") + "`";
     }
 
@@ -134,7 +127,7 @@ class Translator
     bool IsAlias()
     {
         string lToken = Peek();
-        return lToken != "" && (lToken[0] == '[' || lToken[0] == '\'' || char.IsLetter(lToken[0]) || lToken[0] == '_') && !Keywords.Contains(lToken);
+        return lToken != "" && (lToken[0] == '[' || char.IsLetter(lToken[0]) || lToken[0] == '_') && !Keywords.Contains(lToken);
     }
 
     string Alias()
@@ -159,27 +152,17 @@ class Translator
                         lBlock.AddRange(Statement());
                 return lBlock;
             case "IF":
-                Stmt lIf = new Stmt { Kind = 3, Sql = "SELECT " + Or().Sql, Else = new List<Stmt>() };
-                lIf.Then = Statement();
-                Accept(";");
-                if (Accept("ELSE"))
-                    lIf.Else = Statement();
-                return new List<Stmt> { lIf };
+                return new List<Stmt> { new Stmt { Kind = 3, Sql = "SELECT " + Or().Sql, Then = Statement() } };
             case "DECLARE":
                 List<Stmt> lSets = new List<Stmt>();
                 do
                 {
                     string lName = Next();
-                    Accept("AS");
                     mVariables[lName] = DataType(false).IsText;
-                    lSets.AddRange(One("SET " + lName + " = " + (Accept("=") ? Or().Sql : "NULL"), 0));
+                    lSets.AddRange(One("SET " + lName + " = NULL", 0));
                 }
                 while (Accept(","));
                 return lSets;
-            case "SET":
-                string lVariable = Next();
-                Expect("=");
-                return One("SET " + lVariable + " = " + Or().Sql, 0);
             case "USE":
                 return One("USE " + Quote(Next()), 0);
             case "CREATE":
@@ -265,40 +248,35 @@ class Translator
                 lArgs.Add(Next());
             Expect(")");
         }
+        // without a length, SQL Server's CONVERT takes varchar(30)
         string lLength = lArgs.Count > 0 ? lArgs[0] : "30";
         switch (lName)
         {
-            case "INT": case "INTEGER": case "BIGINT": case "SMALLINT": case "TINYINT": case "BIT":
+            case "INT":
                 return (lCast ? "SIGNED" : lName, false);
-            case "DECIMAL": case "NUMERIC":
+            case "DECIMAL":
                 return ("DECIMAL(" + (lArgs.Count > 0 ? string.Join(",", lArgs) : "18,0") + ")", false);
-            case "MONEY":
-                return ("DECIMAL(19,4)", false);
-            case "FLOAT": case "REAL":
-                return ("DOUBLE", false);
-            case "DATETIME": case "DATETIME2": case "SMALLDATETIME": case "DATE":
-                return (lName == "DATE" ? "DATE" : "DATETIME", false);
-            case "CHAR": case "NCHAR": case "VARCHAR": case "NVARCHAR": case "TEXT": case "NTEXT": case "SYSNAME":
-                if (lCast)
-                    return (lLength.ToUpperInvariant() == "MAX" || lName.EndsWith("TEXT") ? "CHAR" : "CHAR(" + lLength + ")", true);
-                return (lLength.ToUpperInvariant() == "MAX" || lName.EndsWith("TEXT") ? "LONGTEXT" : (lName.EndsWith("VARCHAR") ? "VARCHAR(" : "CHAR(") + lLength + ")", true);
+            case "VARCHAR": case "NVARCHAR":
+                if (lLength.ToUpperInvariant() == "MAX")
+                    return (lCast ? "CHAR" : "LONGTEXT", true);
+                return ((lCast ? "CHAR(" : "VARCHAR(") + lLength + ")", true);
         }
         throw new Exception("Column, parameter, or variable: cannot find data type " + lName + ".");
     }
 
-    // [Db].dbo.Table, Db..Table, dbo.Table or Table; Db.sys.objects and Db.INFORMATION_SCHEMA.COLUMNS as MariaDB's catalogue
+    // [Db].dbo.Table, dbo.Table or Table; Db.sys.objects and Db.INFORMATION_SCHEMA.COLUMNS as MariaDB's catalogue
     string TableName()
     {
         List<string> lParts = new List<string> { Next() };
         while (Accept("."))
-            lParts.Add(Is(".") ? "" : Next());
+            lParts.Add(Next());
         string lTable = Bare(lParts[lParts.Count - 1]);
         string lSchema = lParts.Count > 1 ? Bare(lParts[lParts.Count - 2]).ToUpperInvariant() : "";
         string lDb = lParts.Count > 2 ? "'" + Bare(lParts[0]) + "'" : "DATABASE()";
         if (lSchema == "SYS" && lTable.ToUpperInvariant() == "OBJECTS")
             return "(SELECT TABLE_NAME AS Name, 'USER_TABLE' AS type_desc FROM information_schema.TABLES WHERE TABLE_TYPE = 'BASE TABLE' AND TABLE_SCHEMA = " + lDb + ")";
         if (lSchema == "INFORMATION_SCHEMA" && lTable.ToUpperInvariant() == "COLUMNS")
-            return "(SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = " + lDb + ")";
+            return "(SELECT TABLE_NAME, COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = " + lDb + ")";
         return (lParts.Count > 2 ? Quote(lParts[0]) + "." : "") + Quote(lParts[lParts.Count - 1]);
     }
 
@@ -336,9 +314,7 @@ class Translator
             if (Accept(lClause))
             {
                 Expect("BY");
-                lSql += " " + lClause + " BY " + List(() => Or().Sql + (Accept("DESC") ? " DESC" : Accept("ASC") ? " ASC" : ""));
-                if (lClause == "GROUP" && Accept("HAVING"))
-                    lSql += " HAVING " + Or().Sql;
+                lSql += " " + lClause + " BY " + List(() => Or().Sql + (Accept("DESC") ? " DESC" : ""));
             }
         return lSql + (lTop != null ? " LIMIT " + lTop : "");
     }
@@ -346,32 +322,21 @@ class Translator
     string From()
     {
         string lFrom = Source();
-        while (true)
+        while (Is("INNER") || Is("JOIN"))
         {
-            if (Accept(","))
-                lFrom += ", " + Source();
-            else if (Is("JOIN") || Is("INNER") || Is("LEFT") || Is("RIGHT") || Is("CROSS"))
-            {
-                string lJoin = "";
-                while (!Is("JOIN"))
-                    lJoin += Next().ToUpperInvariant() + " ";
-                Next();
-                lFrom += " " + lJoin + "JOIN " + Source() + (Accept("ON") ? " ON " + Or().Sql : "");
-            }
-            else
-                return lFrom;
+            Accept("INNER");
+            Expect("JOIN");
+            lFrom += " INNER JOIN " + Source();
+            Expect("ON");
+            lFrom += " ON " + Or().Sql;
         }
+        return lFrom;
     }
 
     string Source()
     {
         string lSource;
-        if (Accept("("))
-        {
-            lSource = "(" + Select(out _, out _) + ")";
-            Expect(")");
-        }
-        else if (Is("STRING_SPLIT") && Is("(", 1))
+        if (Is("STRING_SPLIT") && Is("(", 1))
         {
             mPos += 2;
             string lList = Or().Sql;
@@ -416,31 +381,15 @@ class Translator
         while (true)
         {
             string lOp = Peek();
-            if (lOp == "=" || lOp == "<>" || lOp == "!=" || lOp == "<" || lOp == ">" || lOp == "<=" || lOp == ">=")
+            if (lOp == "=" || lOp == "<>" || lOp == "<" || lOp == ">")
             {
                 mPos++;
                 a = (a.Sql + " " + lOp + " " + Additive().Sql, false);
                 continue;
             }
-            string lNot = Is("NOT") && (Is("LIKE", 1) || Is("IN", 1) || Is("BETWEEN", 1)) ? Next().ToUpperInvariant() + " " : "";
-            if (Accept("LIKE"))
-                a = (a.Sql + " " + lNot + "LIKE " + Additive().Sql, false);
-            else if (Accept("BETWEEN"))
-            {
-                string lLow = Additive().Sql;
-                Expect("AND");
-                a = (a.Sql + " " + lNot + "BETWEEN " + lLow + " AND " + Additive().Sql, false);
-            }
-            else if (Accept("IN"))
-            {
-                Expect("(");
-                a = (a.Sql + " " + lNot + "IN (" + (Is("SELECT") ? Select(out _, out _) : List(() => Or().Sql)) + ")", false);
-                Expect(")");
-            }
-            else if (Accept("IS"))
-                a = (a.Sql + " IS " + (Accept("NOT") ? "NOT " : "") + Next().ToUpperInvariant(), false);
-            else
+            if (!Accept("LIKE"))
                 return a;
+            a = (a.Sql + " LIKE " + Additive().Sql, false);
         }
     }
 
@@ -458,21 +407,20 @@ class Translator
 
     (string Sql, bool IsText) Multiplicative()
     {
-        var a = Unary();
-        while (Is("*") || Is("/") || Is("%"))
+        var a = Collate();
+        while (Is("*") || Is("/"))
         {
             string lOp = Next();
-            a = (a.Sql + " " + lOp + " " + Unary().Sql, false);
+            a = (a.Sql + " " + lOp + " " + Collate().Sql, false);
         }
         return a;
     }
 
-    (string Sql, bool IsText) Unary()
+    // COLLATE is dropped: MariaDB compares text without case, as SQL Server's default collation does
+    (string Sql, bool IsText) Collate()
     {
-        if (Is("-") || Is("+"))
-            return (Next() + Unary().Sql, false);
         var a = Primary();
-        while (Accept("COLLATE"))
+        if (Accept("COLLATE"))
             Next();
         return a;
     }
@@ -487,14 +435,12 @@ class Translator
             Expect(")");
             return ("(" + lInner.Item1 + ")", lInner.Item2);
         }
-        if (lToken.StartsWith("'") || lUpper.StartsWith("N'"))
-            return (lToken.Substring(lToken.IndexOf('\'')), true);
+        if (lToken.StartsWith("'"))
+            return (lToken, true);
         if (char.IsDigit(lToken[0]) || lToken == "*")
             return (lToken, false);
         if (lToken.StartsWith("@"))
             return (lToken, mVariables.TryGetValue(lToken, out bool lText) && lText);
-        if (lUpper == "NULL")
-            return ("NULL", false);
         if (lUpper == "EXISTS")
         {
             Expect("(");
@@ -504,7 +450,7 @@ class Translator
         }
         if (lUpper == "CASE")
         {
-            string lCase = "CASE" + (Is("WHEN") ? "" : " " + Or().Sql);
+            string lCase = "CASE";
             bool lText = false;
             while (Accept("WHEN"))
             {
@@ -527,46 +473,27 @@ class Translator
             return Function(lUpper);
         string lColumn = Quote(lToken);
         while (Accept("."))
-        {
-            string lPart = Next();
-            if (lPart == "*")
-                return (lColumn + ".*", false);
-            if (!string.Equals(Bare(lPart), "dbo", StringComparison.OrdinalIgnoreCase) || !Is("."))
-                lColumn += "." + Quote(lPart);
-        }
+            lColumn += "." + Quote(Next());
         return (lColumn, false);
     }
 
     (string Sql, bool IsText) Function(string lName)
     {
         Expect("(");
-        if (lName == "CONVERT" || lName == "CAST")
+        if (lName == "CONVERT")
         {
-            var lType = lName == "CONVERT" ? DataType(true) : default;
-            if (lName == "CONVERT")
-                Expect(",");
+            var lType = DataType(true);
+            Expect(",");
             string lValue = Or().Sql;
-            if (lName == "CAST")
-            {
-                Expect("AS");
-                lType = DataType(true);
-            }
-            while (Accept(","))
-                Next();
             Expect(")");
             // SQL Server truncates towards zero when it converts to int; MariaDB would round
             return (lType.Sql == "SIGNED" ? "CAST(TRUNCATE(" + lValue + ", 0) AS SIGNED)" : "CAST(" + lValue + " AS " + lType.Sql + ")", lType.IsText);
         }
-        List<(string Sql, bool IsText)> lArgs = new List<(string Sql, bool IsText)>();
-        string lDistinct = Accept("DISTINCT") ? "DISTINCT " : "";
-        if (!Is(")"))
-        {
+        List<(string Sql, bool IsText)> lArgs = new List<(string Sql, bool IsText)> { Or() };
+        while (Accept(","))
             lArgs.Add(Or());
-            while (Accept(","))
-                lArgs.Add(Or());
-        }
         Expect(")");
-        bool lIsText = TextFunctions.Contains(lName) || ((lName == "ISNULL" || lName == "COALESCE" || lName == "MIN" || lName == "MAX") && lArgs.Any(a => a.IsText));
-        return ((lName == "ISNULL" ? "IFNULL" : lName) + "(" + lDistinct + string.Join(", ", lArgs.Select(a => a.Sql)) + ")", lIsText);
+        bool lIsText = TextFunctions.Contains(lName) || ((lName == "ISNULL" || lName == "COALESCE") && lArgs.Any(a => a.IsText));
+        return ((lName == "ISNULL" ? "IFNULL" : lName) + "(" + string.Join(", ", lArgs.Select(a => a.Sql)) + ")", lIsText);
     }
 }

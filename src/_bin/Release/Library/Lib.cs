@@ -14,7 +14,7 @@ class Lib : ILib
 
     Boolean mErrLogged = false;
 
-    public SqlConnection con { get; set; }
+    public SqlConnection con { get; }
 
     public Lib()
     {
