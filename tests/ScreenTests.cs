@@ -92,6 +92,8 @@ public class ScreenTests : IDisposable
         return mMessages.Last();
     }
 
+    const string mClear = "IF EXISTS(SELECT * FROM [VeltedexSync].sys.objects WHERE Name='AllPartners_ItemLevel') DELETE FROM [VeltedexSync].dbo.AllPartners_ItemLevel";
+
     static DataRow[] Rows(string lSql)
     {
         return new Lib().ExecuteDataTable(lSql).Select();
@@ -180,24 +182,26 @@ public class ScreenTests : IDisposable
         Assert.Equal(new[] { "10.00", "80.00", "10.00", "5.00", "50.00", "2.50" }, Values(lRows[0], lColumns));
         Assert.Equal(new[] { "20.00", "160.00", "10.00", "10.00", "50.00", "2.50" }, Values(lRows[3], lColumns));
         Assert.Equal(new[] { "", "", "", "1.00", "10.00", "0.50" }, Values(lRows[2], lColumns));
+        Assert.Equal(new[] { "", "", "", "4.00", "100.00", "5.00" }, Values(lRows[1], lColumns));
     }
 
     [Fact]
     public void TheFilterTakesOnlyTheChosenPartnerMonthAndFinancialYear()
     {
         Open();
-        string lClear = "IF EXISTS(SELECT * FROM [VeltedexSync].sys.objects WHERE Name='AllPartners_ItemLevel') DELETE FROM [VeltedexSync].dbo.AllPartners_ItemLevel";
         string lMade = "select distinct PartnerCode + ' ' + Date as [Made] from [VeltedexSync].dbo.AllPartners_ItemLevel order by Made";
 
-        new Lib().ExecuteQuery(lClear);
+        new Lib().ExecuteQuery(mClear);
         Assert.Equal("Data Generated Successfully.", Generate("itemlevel", "2025", "0", "1001"));
         Assert.Equal(new[] { "1001 01-03-2026", "1001 01-04-2025" }, Rows(lMade).Select(r => r["Made"]));
 
-        new Lib().ExecuteQuery(lClear);
+        new Lib().ExecuteQuery(mClear);
         Assert.Equal("Data Generated Successfully.", Generate("itemlevel", "2025", "4", "0"));
         Assert.Equal(new[] { "1001 01-04-2025", "1002 01-04-2025" }, Rows(lMade).Select(r => r["Made"]));
 
         Assert.Equal("No Record Available.", Generate("custlevel", "2025", "7", "0"));
+        // the oldest financial year listed, which has no tables
+        Assert.Equal("No Record Available.", Generate("itemlevel", (DateTime.Now.Year - 5).ToString(), "0", "1001"));
     }
 
     [Fact]
@@ -218,15 +222,17 @@ public class ScreenTests : IDisposable
     }
 
     [Fact]
-    public void CloseWhileGeneratingAsksFirstAndOnlyYesCloses()
+    public void CloseWhileGeneratingAsksFirstAndOnlyYesClosesAndStopsIt()
     {
         Open();
-        // the stand-in paused: the generation waits on the server
-        SignalStandIn("-STOP");
+        new Lib().ExecuteQuery(mClear);
+        // the stand-in paused as the first of two tables starts: the generation waits on the server
+        Label lMsg = Find<Label>("lblMsg");
+        lMsg.TextChanged += (sender, e) => { if (lMsg.Text.Contains("1001_2025_04")) SignalStandIn("-STOP"); };
         try
         {
-            Press("itemlevel", "2025", "4", "1001");
-            Assert.True(Worker.IsBusy);
+            Press("itemlevel", "2025", "4", "0");
+            WaitFor(() => lMsg.Text.Contains("1001_2025_04"));
 
             mAnswer = DialogResult.No;
             Find<Button>("btnClose").PerformClick();
@@ -243,5 +249,17 @@ public class ScreenTests : IDisposable
             SignalStandIn("-CONT");
         }
         WaitFor(() => !Worker.IsBusy);
+        Assert.Equal(2, mMessages.Count);
+        Assert.Empty(Rows("select * from [VeltedexSync].dbo.AllPartners_ItemLevel where PartnerCode=1002"));
+    }
+
+    [Fact]
+    public void EncryptGivesEachValueItsOwnCipherTextThatDecryptsBack()
+    {
+        ILib lLib = new Lib();
+        string lFirst = lLib.Encrypt("DorreTra");
+        string lSecond = lLib.Encrypt("DorreTra");
+        Assert.NotEqual(lFirst, lSecond);
+        Assert.Equal("DorreTra", lLib.Decrypt(lSecond));
     }
 }

@@ -239,7 +239,7 @@ namespace MideRa
             {
                 if (cmbMonth.SelectedValue.ToString() != "0")
                     strWhere = " and RIGHT(Name,2)='" + strMonth + "'";
-                if (cmbYear.SelectedIndex > 0)
+                if (cmbYear.SelectedIndex >= 0)
                     strWhere = strWhere + " and ((LEFT(RIGHT(Name,7),4)='" + cmbYear.SelectedValue + "' and convert(int,RIGHT(Name,2))>3) or (LEFT(RIGHT(Name,7),4)='" + (Convert.ToInt32(cmbYear.SelectedValue) + 1) + "' and convert(int,RIGHT(Name,2))<4))";
                 if (cmbPartner.SelectedIndex > 0)
                     strWhere = strWhere + " and Name like '%" + cmbPartner.SelectedValue.ToString().Replace("'", "''") + "%'";
@@ -264,6 +264,8 @@ namespace MideRa
 
                     foreach (DataRow ldr in dt.Rows)
                     {
+                        if (backgroundWorker1.CancellationPending)
+                            return;
                         ldr["TABLE_NAME"] = mRepDbName + ".dbo." + ldr["TABLE_NAME"];
                         lblMsg.Text = "Data Generation is Running Please Wait..." + ldr["TABLE_NAME"].ToString();
                         backgroundWorker1.ReportProgress(k * 100 / ctr);
@@ -276,8 +278,6 @@ namespace MideRa
                                 SELECT distinct [Trntype],[PartnerCode],('01-'+ case when FinMonth <10 then '0'+convert(nvarchar,FinMonth) else convert(nvarchar,FinMonth) End + '-' + convert(varchar,FinYear)) as [Date]
                                 ,Itemc,[RopCode],[ItemName],CompName From " + ldr["TABLE_NAME"].ToString() + " GROUP BY [Trntype],[PartnerCode],Itemc,[RopCode],[ItemName],CompName,FinMonth,FinYear; ";
 
-                        sqry = sqry + " update t set t.RopCode=i.ApolloRop from " + repCreateTableName + @" t inner join AP_ItemMap i on 
-                                t.PartnerCode collate SQL_Latin1_General_CP1_CI_AS=i.PartnerCode and t.ItemCode=i.PartnerItemc  where t.Date='01-" + TableName[3] + "-" + TableName[2] + "' and t.PartnerCode=" + TableName[1].ToString();
                         lib.ExecuteQuery(sqry);
 
                         sqry = @"declare @lStr nvarchar(MAX),@columns varchar(MAX);
@@ -320,8 +320,14 @@ namespace MideRa
 
                             lib.ExecuteQuery(sqry);
                         }
+
+                        sqry = "update t set t.RopCode=i.ApolloRop from " + repCreateTableName + @" t inner join AP_ItemMap i on 
+                                t.PartnerCode collate SQL_Latin1_General_CP1_CI_AS=i.PartnerCode and t.ItemCode=i.PartnerItemc  where t.Date='01-" + TableName[3] + "-" + TableName[2] + "' and t.PartnerCode=" + TableName[1].ToString();
+                        lib.ExecuteQuery(sqry);
                     }
 
+                    if (backgroundWorker1.CancellationPending)
+                        return;
                     MessageBox.Show(this, "Data Generated Successfully.", "DorreTra",
                                 MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
@@ -371,7 +377,7 @@ namespace MideRa
             {
                 if (cmbMonth.SelectedValue.ToString() != "0")
                     strWhere = " and RIGHT(Name,2)='" + strMonth + "'";
-                if (cmbYear.SelectedIndex > 0)
+                if (cmbYear.SelectedIndex >= 0)
                     strWhere = strWhere + " and ((LEFT(RIGHT(Name,7),4)=" + cmbYear.SelectedValue + " and convert(int,RIGHT(Name,2))>3) or (LEFT(RIGHT(Name,7),4)=" + (Convert.ToInt32(cmbYear.SelectedValue) + 1) + " and convert(int,RIGHT(Name,2))<4))";
                 if (cmbPartner.SelectedIndex > 0)
                     strWhere = strWhere + " and Name like '%" + cmbPartner.SelectedValue.ToString().Replace("'", "''") + "%'";
@@ -408,6 +414,8 @@ namespace MideRa
 
                     foreach (DataRow ldr in dt.Rows)
                     {
+                        if (backgroundWorker1.CancellationPending)
+                            return;
                         ldr["TABLE_NAME"] = mRepDbName + ".dbo." + ldr["TABLE_NAME"];
                         lblMsg.Text = "Data Generation is Running Please Wait..." + ldr["TABLE_NAME"].ToString();
                         backgroundWorker1.ReportProgress(k * 100 / ctr);
@@ -432,6 +440,8 @@ namespace MideRa
                         lib.ExecuteQuery(sqry);
                     }
 
+                    if (backgroundWorker1.CancellationPending)
+                        return;
                     MessageBox.Show(this, "Data Generated Successfully.", "DorreTra",
                                 MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
@@ -481,7 +491,7 @@ namespace MideRa
             {                                
                 if (cmbMonth.SelectedValue.ToString() != "0")
                     strWhere = " and RIGHT(Name,2)='" + strMonth + "'";
-                if (cmbYear.SelectedIndex > 0)
+                if (cmbYear.SelectedIndex >= 0)
                     strWhere = strWhere + " and ((LEFT(RIGHT(Name,7),4)=" + cmbYear.SelectedValue + " and convert(int,RIGHT(Name,2))>3) or (LEFT(RIGHT(Name,7),4)=" + (Convert.ToInt32(cmbYear.SelectedValue) + 1) + " and convert(int,RIGHT(Name,2))<4))";
                 if (cmbPartner.SelectedIndex > 0)
                     strWhere = strWhere + " and Name like '%" + cmbPartner.SelectedValue.ToString().Replace("'", "''") + "%'";
@@ -516,6 +526,8 @@ namespace MideRa
 
                     foreach (DataRow ldr in dt.Rows)
                     {
+                        if (backgroundWorker1.CancellationPending)
+                            return;
                         ldr["TABLE_NAME"] = mRepDbName + ".dbo." + ldr["TABLE_NAME"];
                         lblMsg.Text = "Data Generation is Running Please Wait..." + ldr["TABLE_NAME"].ToString();
                         backgroundWorker1.ReportProgress(k * 100 / ctr);
@@ -541,6 +553,8 @@ namespace MideRa
                         lib.ExecuteQuery(sqry);
                     }
 
+                    if (backgroundWorker1.CancellationPending)
+                        return;
                     MessageBox.Show(this, "Data Generated Successfully.", "DorreTra",
                                 MessageBoxButtons.OK, MessageBoxIcon.Information);
 

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -176,7 +177,6 @@ class Lib : ILib
         Rfc2898DeriveBytes lKey = new Rfc2898DeriveBytes(ConfigurationManager.AppSettings["EncryptKey"], Encoding.ASCII.GetBytes("DorreTra"));
         Aes lAes = Aes.Create();
         lAes.Key = lKey.GetBytes(32);
-        lAes.IV = lKey.GetBytes(16);
         return lAes;
     }
 
@@ -184,14 +184,20 @@ class Lib : ILib
     {
         byte[] lBytes = Encoding.Unicode.GetBytes(encryptString);
         using (Aes lAes = CreateAes())
-            return Convert.ToBase64String(lAes.CreateEncryptor().TransformFinalBlock(lBytes, 0, lBytes.Length));
+        {
+            lAes.GenerateIV();
+            return Convert.ToBase64String(lAes.IV.Concat(lAes.CreateEncryptor().TransformFinalBlock(lBytes, 0, lBytes.Length)).ToArray());
+        }
     }
 
     public string Decrypt(string cipherText)
     {
         byte[] lBytes = Convert.FromBase64String(cipherText);
         using (Aes lAes = CreateAes())
-            return Encoding.Unicode.GetString(lAes.CreateDecryptor().TransformFinalBlock(lBytes, 0, lBytes.Length));
+        {
+            lAes.IV = lBytes.Take(16).ToArray();
+            return Encoding.Unicode.GetString(lAes.CreateDecryptor().TransformFinalBlock(lBytes, 16, lBytes.Length - 16));
+        }
     }
 
     public int FinancialYear(String ldate)
