@@ -12,8 +12,6 @@ namespace MideRa
 {
     public partial class frmDataAnalysis : Form
     {
-        const string mDateFormat = "dd-MMM-yyyy";
-
         ILib lib;
 
         string mRepDbName = "[VeltedexSync]";
@@ -122,8 +120,6 @@ namespace MideRa
             {
                 lib.WriteErroLog(ex);
             }
-            finally
-            { }
         }
 
         private void BindMonth()
@@ -230,7 +226,6 @@ namespace MideRa
 
             DataTable dt = new DataTable();
             DataTable dtcol = new DataTable();
-            List<string> lstData = new List<string>();
 
             strMonth = Convert.ToInt32(cmbMonth.SelectedValue) < 10 ? "0" + cmbMonth.SelectedValue.ToString() : cmbMonth.SelectedValue.ToString();
             int ctr = 0;
@@ -367,8 +362,6 @@ namespace MideRa
             string repCreateTableName = mRepDbName + ".dbo.AllPartners_CustLevel";
 
             DataTable dt = new DataTable();
-            DataTable dtcol = new DataTable();
-            List<string> lstData = new List<string>();
 
             strMonth = Convert.ToInt32(cmbMonth.SelectedValue) < 10 ? "0" + cmbMonth.SelectedValue.ToString() : cmbMonth.SelectedValue.ToString();
             int ctr = 0;
@@ -481,8 +474,6 @@ namespace MideRa
             string repCreateTableName = mRepDbName + ".dbo.AllPartners_ItemLevel";
 
             DataTable dt = new DataTable();
-            DataTable dtcol = new DataTable();
-            List<string> lstData = new List<string>();
 
             strMonth = Convert.ToInt32(cmbMonth.SelectedValue) < 10 ? "0" + cmbMonth.SelectedValue.ToString() : cmbMonth.SelectedValue.ToString();
             int ctr = 0;
