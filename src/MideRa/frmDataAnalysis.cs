@@ -127,7 +127,7 @@ namespace MideRa
             var dict = new Dictionary<string, string>();
             for (int i = 1; i <= 12; i++)
             {
-                dict.Add(i.ToString(), CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(i).ToString());
+                dict.Add(i.ToString(), CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(i));
             }
             dict.Add("0", "Select Month");
             cmbMonth.DataSource = new BindingSource(dict, null);
@@ -268,7 +268,7 @@ namespace MideRa
 
                         string[] TableName = ldr["TABLE_NAME"].ToString().Split('_');
 
-                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1].ToString() + " and Date='01-" + TableName[3] + "-" + TableName[2] + "'";
+                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1] + " and Date='01-" + TableName[3] + "-" + TableName[2] + "'";
                         sqry = sqry + " insert into " + repCreateTableName + @"([Trntype],[PartnerCode],[Date],[ItemCode],[RopCode],[Item],[Company]) 
                                 SELECT distinct [Trntype],[PartnerCode],('01-'+ case when FinMonth <10 then '0'+convert(nvarchar,FinMonth) else convert(nvarchar,FinMonth) End + '-' + convert(varchar,FinYear)) as [Date]
                                 ,Itemc,[RopCode],[ItemName],CompName From " + ldr["TABLE_NAME"].ToString() + " GROUP BY [Trntype],[PartnerCode],Itemc,[RopCode],[ItemName],CompName,FinMonth,FinYear; ";
@@ -296,28 +296,28 @@ namespace MideRa
                         {
                             string custType = ldrcol["CustType"].ToString();
                             sqry = "update t set t." + QuoteName(custType + "_Qty") + "=(select convert(int,sum(isnull(c.IssuedQty,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype COLLATE SQL_Latin1_General_CP1_CI_AS and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS
-                                    and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             sqry = sqry + "update t set t." + QuoteName(custType + "_Value") + "=(select convert(decimal(18,2),sum(isnull(c.IssuedQty,0)*isnull(c.Cost,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype  COLLATE SQL_Latin1_General_CP1_CI_AS
-                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             sqry = sqry + "update t set t." + QuoteName(custType + "_ScmAmt") + "=(select convert(decimal(18,2),sum(isnull(c.ScmPerAmt,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype  COLLATE SQL_Latin1_General_CP1_CI_AS
-                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             sqry = sqry + "update t set t." + QuoteName(custType + "_DisAmt") + "=(select convert(decimal(18,2),sum(isnull(c.DisAmt,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype  COLLATE SQL_Latin1_General_CP1_CI_AS
-                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             sqry = sqry + "update t set t." + QuoteName(custType + "_NetAmt") + "=(select convert(decimal(18,2),sum(isnull(c.NetValue,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype  COLLATE SQL_Latin1_General_CP1_CI_AS
-                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             sqry = sqry + "update t set t." + QuoteName(custType + "_TaxAmt") + "=(select convert(decimal(18,2),sum(isnull(c.TaxAmt,0))) from " + ldr["TABLE_NAME"].ToString() + @" c where c.Trntype=t.Trntype COLLATE SQL_Latin1_General_CP1_CI_AS 
-                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3].ToString() + " and c.FinYear=" + TableName[2].ToString() + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1].ToString() + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                                    and c.PartnerCode=t.PartnerCode COLLATE SQL_Latin1_General_CP1_CI_AS and c.Itemc=t.ItemCode and c.RopCode=t.RopCode COLLATE SQL_Latin1_General_CP1_CI_AS and convert(int,c.FinMonth)=" + TableName[3] + " and c.FinYear=" + TableName[2] + " and REPLACE(c.CustType,' ','')=" + QuoteLiteral(custType) + " group by c.Itemc) from " + repCreateTableName + " t where t.PartnerCode=" + TableName[1] + " and t.Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
                             lib.ExecuteQuery(sqry);
                         }
 
                         sqry = "update t set t.RopCode=i.ApolloRop from " + repCreateTableName + @" t inner join AP_ItemMap i on 
-                                t.PartnerCode collate SQL_Latin1_General_CP1_CI_AS=i.PartnerCode and t.ItemCode=i.PartnerItemc  where t.Date='01-" + TableName[3] + "-" + TableName[2] + "' and t.PartnerCode=" + TableName[1].ToString();
+                                t.PartnerCode collate SQL_Latin1_General_CP1_CI_AS=i.PartnerCode and t.ItemCode=i.PartnerItemc  where t.Date='01-" + TableName[3] + "-" + TableName[2] + "' and t.PartnerCode=" + TableName[1];
                         lib.ExecuteQuery(sqry);
                     }
 
@@ -416,9 +416,9 @@ namespace MideRa
 
                         string[] TableName = ldr["TABLE_NAME"].ToString().Split('_');
 
-                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1].ToString() + " and Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1] + " and Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
-                        sqry = sqry + "insert into " + mRepDbName + @".dbo.AllPartners_CustLevel select Trntype,'Cust' as [Level], isnull(Pin,0) as [PinCode],CustType as [Category]," + TableName[1].ToString() + @" as [PartnerCode], 
+                        sqry = sqry + "insert into " + mRepDbName + @".dbo.AllPartners_CustLevel select Trntype,'Cust' as [Level], isnull(Pin,0) as [PinCode],CustType as [Category]," + TableName[1] + @" as [PartnerCode], 
                             '01-" + TableName[3] + "-" + TableName[2] + @"' as [Date], isnull(PartyAltercode,'') as [CustCode],PartyName as [CustName],(select case when sum(isnull(s.CancelCount,0))>0 and 
                             isnull(Convert(decimal(18,0),sum(s.OrderItems)-sum(s1.IssueItems)),0)>0 then isnull(Convert(decimal(18,0),(sum(s.OrderItems)-sum(s.IssueItems)) * sum(isnull(s.Srate,0))),0) else 0 end 
                             from " + ldr["TABLE_NAME"].ToString() + @" s where s.Trntype=s1.Trntype and s.PartyAltercode=s1.PartyAltercode COLLATE DATABASE_DEFAULT) as [CancledBillAmt],case when s1.Trntype='SB' 
@@ -526,9 +526,9 @@ namespace MideRa
 
                         string[] TableName = ldr["TABLE_NAME"].ToString().Split('_');
 
-                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1].ToString() + " and Date='01-" + TableName[3] + "-" + TableName[2] + "';";
+                        sqry = "delete from " + repCreateTableName + " where PartnerCode=" + TableName[1] + " and Date='01-" + TableName[3] + "-" + TableName[2] + "';";
 
-                        sqry = sqry + "insert into " + mRepDbName + @".dbo.AllPartners_ItemLevel select Trntype," + TableName[1].ToString() + @"  as [PartnerCode],'01-" + TableName[3] + "-" + TableName[2] + @"' as [Date],
+                        sqry = sqry + "insert into " + mRepDbName + @".dbo.AllPartners_ItemLevel select Trntype," + TableName[1] + @"  as [PartnerCode],'01-" + TableName[3] + "-" + TableName[2] + @"' as [Date],
                             RopCode,ItemName,CompName,case when TrnType='SB' then Convert(decimal(18,0),sum(IssuedQty)) else 0 End as [TotalSaleQty],Convert(decimal(18,0),sum(isnull(GrossValue,0))) as [GrossValue],
                             Convert(decimal(18,0),sum(isnull(NetValue,0))) as [NetValue],Convert(decimal(18,0),sum(isnull(TaxAmt,0))) as [TaxAmt],Convert(decimal(18,0),sum(isnull(DisAmt,0))) as [DisAmt],
                             Convert(decimal(18,0),sum(isnull(ScmPerAmt,0))) as [ScmperAmt],Convert(decimal(18,0),isnull(sum(skufillrate),0)) as [SkuFillRate],Convert(decimal(18,0),sum(isnull(valuefillrate,0))) as [ValueFillRate],
